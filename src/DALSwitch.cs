@@ -46,7 +46,7 @@ namespace MelveDex.Plugin.AdyenCom.Switch.COM
         /// </summary>
         protected Exception ProcessException(Exception e)
         {
-            Log(LoggingLevel.Error, e.ToString());
+            Log(LoggingLevel.Error, e.Message);
             if (e is EFTException || e is EAException)
             {
                 return e;

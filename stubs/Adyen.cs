@@ -204,8 +204,7 @@ namespace Adyen.Service
             Send<ModificationResult>(request, details, "cancel");
 
         /// <summary>
-        /// Encrypts the request, posts it to the endpoint (the terminal's certificate is self-signed) and
-        /// returns the decrypted answer; a non-success status throws.
+        /// Posts the encrypted request to the terminal (its certificate is self-signed); a non-success status throws.
         /// </summary>
         private T Send<T>(object request, EncryptionCredentialDetails details, string path)
         {

@@ -50,9 +50,6 @@ namespace MelveDex.Core
         private readonly Dictionary<SettingType, Setting> settings = new Dictionary<SettingType, Setting>();
         private readonly Dictionary<SettingType, object> values = new Dictionary<SettingType, object>();
 
-        /// <summary>
-        /// An empty store; the host keeps one per name.
-        /// </summary>
         public SettingsService(string name) { }
 
         public void AddSetting(Setting setting)
@@ -72,7 +69,7 @@ namespace MelveDex.Core
         }
 
         /// <summary>
-        /// What the host's settings screen calls: runs the setting's validator and refuses a value that fails.
+        /// Called by the host's settings screen: a value that fails the setting's validator is refused.
         /// </summary>
         public void SetValue(SettingType type, object value)
         {

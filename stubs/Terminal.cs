@@ -1,5 +1,4 @@
-// Stand-in for the payment terminal (a device): an HTTPS server on 127.0.0.1:8443 that answers nexo payments
-// and capture, refund and cancel of the payments it approved. Start: dotnet run --project stubs -- KEY PASSPHRASE
+// Stand-in for the payment terminal (a device): HTTPS on 127.0.0.1:8443 with a self-signed certificate.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -34,12 +33,11 @@ public class Terminal
     }
 
     /// <summary>
-    /// Listens with a self-signed certificate made now; /nexo/ takes payments, /nexo/capture, refund and cancel.
+    /// /nexo/ takes payments; /nexo/capture, refund and cancel take an approved payment's id.
     /// </summary>
     public WebApplication Start()
     {
-        using var key = ECDsa.Create();
-        var certificate = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256)
+        var certificate = new CertificateRequest("CN=127.0.0.1", ECDsa.Create(), HashAlgorithmName.SHA256)
             .CreateSelfSigned(DateTimeOffset.Now, DateTimeOffset.Now.AddYears(1));
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.ConfigureKestrel(kestrel =>

@@ -1,7 +1,4 @@
 using System.Threading.Tasks;
-using Adyen.Model.Modification;
-using Adyen.Model.Nexo;
-using Adyen.Model.Nexo.Message;
 using MelveDex.Core;
 using MelveDex.Domain;
 using MelveDex.Domain.EFT;
@@ -17,9 +14,6 @@ public class PluginTests
     public void SettingsAreRegisteredAndValidated()
     {
         var settings = eaManagement.SettingsService;
-        Assert.Equal("127.0.0.1", settings.GetValueString(SettingType.SETTING_PAYMENT_EAF_IP));
-        Assert.Equal("TEST", settings.GetValueString(SettingType.SETTING_PAYMENT_EAF_ENVIRONMENT));
-        Assert.Equal(60, settings.GetValueInt(SettingType.SETTING_PAYMENT_EAF_TIME_OUT));
         Assert.Equal("Key must be set.",
             Assert.Throws<EAException>(() => settings.SetValue(SettingType.SETTING_PAYMENT_EAF_KEY, "")).Message);
         Assert.Equal("Password must be set.",

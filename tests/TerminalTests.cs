@@ -7,9 +7,7 @@ using MelveDex.Domain.EFT;
 using MelveDex.Plugin.AdyenCom.Local;
 using Xunit;
 
-/// <summary>
-/// Runs the plug-in against the terminal stand-in on its one fixed port, so these tests stay in one class.
-/// </summary>
+// The terminal stand-in has one fixed port, so these tests stay in one class.
 public class TerminalTests
 {
     private readonly EAManagement eaManagement = new EAManagement("terminal");
@@ -26,11 +24,7 @@ public class TerminalTests
 
     private static SaleToPOIRequest Payment(decimal amount)
     {
-        return new SaleToPOIRequest
-        {
-            MessageHeader = new MessageHeader { ServiceID = "1", SaleID = "POS", POIID = "terminal" },
-            PaymentRequest = new PaymentRequest { SaleTransactionID = "sale", Currency = "EUR", RequestedAmount = amount }
-        };
+        return new SaleToPOIRequest { PaymentRequest = new PaymentRequest { Currency = "EUR", RequestedAmount = amount } };
     }
 
     [Fact]
