@@ -7,6 +7,7 @@ using MelveDex.Domain.ExternalAccessoryManagement;
 using System.Threading.Tasks;
 using MelveDex.Core;
 using MelveDex.Domain;
+using MelveDex.Plugin.AdyenCom.Switch.COM;
 using Adyen;
 using Adyen.Model.Enum;
 using Adyen.Model.Modification;
@@ -16,7 +17,7 @@ using Environment = Adyen.Model.Enum.Environment;
 
 namespace MelveDex.Plugin.AdyenCom.Local
 {
-    internal class DAL : MelveDex.Plugin.AdyenCom.Switch.COM.DALSwitch
+    internal class DAL : DALSwitch
     {
         /// <summary>
         /// Built anew on every read, so a changed key identifier or passphrase is used by the next

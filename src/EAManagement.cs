@@ -4,11 +4,10 @@ using MelveDex.Domain.EFT;
 using MelveDex.Domain.ExternalAccessoryManagement;
 using MelveDex.Plugin.AdyenCom.Switch;
 using MelveDex.Plugin.AdyenCom.Switch.COM;
-using MelveDex.Plugin.AdyenCom.Local;
 
 namespace MelveDex.Plugin.AdyenCom.Local
 {
-    public class EAManagement : MelveDex.Plugin.AdyenCom.Switch.EAManagementSwitch, IEAManagement
+    public class EAManagement : EAManagementSwitch, IEAManagement
     {
         /// <summary>
         /// Registers the plugin settings on the given service during construction, so they exist
