@@ -156,10 +156,8 @@ namespace MelveDex.Plugin.AdyenCom.Local
                     var posPayment = new PosPaymentLocalApi(client);
 
                     var response = posPayment.TerminalApiLocal(requestData, encryptionCredentialDetails);
- 
-                    var jsonResponse = JsonConvert.SerializeObject(response);
 
-                    return jsonResponse;
+                    return JsonConvert.SerializeObject(response);
                 });
             }
             catch (Exception e)
@@ -188,25 +186,20 @@ namespace MelveDex.Plugin.AdyenCom.Local
                 {
                     try
                     {
-                        ModificationResult modificationResult;
-
                         client.Config = config;
                         var posPayment = new PosPaymentLocalApi(client);
 
-                        if (requestData is CaptureRequest)
+                        if (requestData is CaptureRequest captureRequest)
                         {
-                            modificationResult =
-                                posPayment.TerminalApiLocalCapture((CaptureRequest)requestData, encryptionCredentialDetails);
+                            return posPayment.TerminalApiLocalCapture(captureRequest, encryptionCredentialDetails);
                         }
-                        else if (requestData is RefundRequest)
+                        else if (requestData is RefundRequest refundRequest)
                         {
-                            modificationResult =
-                                posPayment.TerminalApiLocalRefund((RefundRequest)requestData, encryptionCredentialDetails);
+                            return posPayment.TerminalApiLocalRefund(refundRequest, encryptionCredentialDetails);
                         }
-                        else if (requestData is CancelRequest)
+                        else if (requestData is CancelRequest cancelRequest)
                         {
-                            modificationResult =
-                                posPayment.TerminalApiLocalCancel((CancelRequest)requestData, encryptionCredentialDetails);
+                            return posPayment.TerminalApiLocalCancel(cancelRequest, encryptionCredentialDetails);
                         }
                         else
                         {
@@ -214,8 +207,6 @@ namespace MelveDex.Plugin.AdyenCom.Local
                             "Request type not supported.  Supported types are " + typeof(CaptureRequest)
                             + ", " + typeof(RefundRequest) + ", and " + typeof(CancelRequest), "requestData");
                         }
-
-                        return modificationResult;
                     }
                     catch (Exception e)
                     {
